@@ -1,0 +1,1 @@
+<%@ Application Inherits="Main.WebApiApplication" Language="C#" %>
