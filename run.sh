@@ -7,7 +7,7 @@ dotnet build src
 dotnet build stubs
 dotnet run --no-build --project stubs -- --urls http://127.0.0.1:5080 --Logging:LogLevel:Default=Warning &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
-until curl -s -o /dev/null http://127.0.0.1:5080; do sleep 1; done
+timeout 120 bash -c 'until curl -s -o /dev/null http://127.0.0.1:5080; do sleep 1; done'
 if [ "${1:-}" = test ]; then
   dotnet test tests
 else
