@@ -127,9 +127,8 @@ namespace Main.Controllers
                 try
                 {
                     dynamic myDynamicString = JObject.Parse(myJsonDynamicToString);
-                    // A missing totalResults yields null and the int cast throws, which the
-                    // JsonReaderException handler does not catch.
-                    if ((int)myDynamicString.totalResults > 0)
+                    // A missing totalResults reads as null, so the next field is tried.
+                    if ((int?)myDynamicString.totalResults > 0)
                     {
                         myDynamicActivity = response;
                        

@@ -9,7 +9,8 @@ namespace Logica.Pos
 {
     /// <summary>
     /// Calls the field-service REST API with Basic authorization; the OfscBaseUrl setting replaces the
-    /// service's own address. An error status throws a WebException.
+    /// service's own address. An error status gives default(T): the search then tries the next field, and
+    /// the other routes answer 500.
     /// </summary>
     public static class PeticionHttp
     {
@@ -30,8 +31,15 @@ namespace Logica.Pos
                 url = url.Replace("https://api.etadirect.com", ConfigurationManager.AppSettings["OfscBaseUrl"]);
                 client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials.username + ":" + credentials.password));
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                string reply = body == null ? client.DownloadString(url) : client.UploadString(url, "PATCH", JsonConvert.SerializeObject(body));
-                return JsonConvert.DeserializeObject<T>(reply);
+                try
+                {
+                    string reply = body == null ? client.DownloadString(url) : client.UploadString(url, "PATCH", JsonConvert.SerializeObject(body));
+                    return JsonConvert.DeserializeObject<T>(reply);
+                }
+                catch (WebException e) when (e.Response != null)
+                {
+                    return default(T);
+                }
             }
         }
     }

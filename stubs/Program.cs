@@ -1,5 +1,6 @@
 // Stand-in for the field-service REST API and the sign-in service, for tests and local runs: activities live in
-// memory from activities.json, each dated daysAgo days before the day it starts.
+// memory from activities.json, each dated daysAgo days before the day it starts. A search in a field that no
+// activity has answers 400 with an error body.
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -29,10 +30,10 @@ JsonObject List(IEnumerable<JsonNode> items)
 }
 
 app.MapGet("/rest/ofscCore/v1/activities/custom-actions/search", (string searchInField, string searchForValue, string dateFrom, string dateTo, string fields) =>
-    List(activities
+    activities.All(a => a[searchInField] == null) ? Results.BadRequest(new { title = "Bad Request", detail = "Unknown field " + searchInField }) : Results.Ok(List(activities
         .Where(a => a[searchInField]?.ToString() == searchForValue
             && string.CompareOrdinal((string)a["date"], dateFrom) >= 0 && string.CompareOrdinal((string)a["date"], dateTo) <= 0)
-        .Select(a => new JsonObject(fields.Split(',').Where(f => a[f] != null).Select(f => KeyValuePair.Create(f, a[f].DeepClone()))))));
+        .Select(a => new JsonObject(fields.Split(',').Where(f => a[f] != null).Select(f => KeyValuePair.Create(f, a[f].DeepClone())))))));
 
 app.MapGet("/rest/ofscCore/v1/activities/{id}/{pool}", (string id, string pool) =>
     activities.FirstOrDefault(a => a["activityId"].ToString() == id) is JsonNode activity && pools.Contains(pool)

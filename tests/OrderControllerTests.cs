@@ -39,7 +39,8 @@ public class OrderControllerTests
     [Fact]
     public void QueryTriesFieldsInOrderAndTheFirstWithResultsWins()
     {
-        // A-200 is the XA_ORDER_ATIS of 4001 and the process_id of 4002; S-401 is only an XA_ORDER_SOM.
+        // A-200 is the appt_number of 4001 and the process_id of 4002; S-401 is only an XA_ORDER_SOM, found
+        // past XA_ORDER_ATIS, a field the stand-in refuses.
         Assert.Equal(4002, (int)Post("query", new { order = "A-200" }).body["items"][0]["activityId"]);
         Assert.Equal(4002, (int)Post("query", new { order = "S-401" }).body["items"][0]["activityId"]);
     }
