@@ -30,10 +30,12 @@ JsonObject List(IEnumerable<JsonNode> items)
 }
 
 app.MapGet("/rest/ofscCore/v1/activities/custom-actions/search", (string searchInField, string searchForValue, string dateFrom, string dateTo, string fields) =>
-    activities.All(a => a[searchInField] == null) ? Results.BadRequest(new { title = "Bad Request", detail = "Unknown field " + searchInField }) : Results.Ok(List(activities
-        .Where(a => a[searchInField]?.ToString() == searchForValue
-            && string.CompareOrdinal((string)a["date"], dateFrom) >= 0 && string.CompareOrdinal((string)a["date"], dateTo) <= 0)
-        .Select(a => new JsonObject(fields.Split(',').Where(f => a[f] != null).Select(f => KeyValuePair.Create(f, a[f].DeepClone())))))));
+    activities.All(a => a[searchInField] == null)
+        ? Results.BadRequest(new { title = "Bad Request", detail = "Unknown field " + searchInField })
+        : Results.Ok(List(activities
+            .Where(a => a[searchInField]?.ToString() == searchForValue
+                && string.CompareOrdinal((string)a["date"], dateFrom) >= 0 && string.CompareOrdinal((string)a["date"], dateTo) <= 0)
+            .Select(a => new JsonObject(fields.Split(',').Where(f => a[f] != null).Select(f => KeyValuePair.Create(f, a[f].DeepClone())))))));
 
 app.MapGet("/rest/ofscCore/v1/activities/{id}/{pool}", (string id, string pool) =>
     activities.FirstOrDefault(a => a["activityId"].ToString() == id) is JsonNode activity && pools.Contains(pool)
