@@ -123,12 +123,12 @@ namespace Main.Controllers
                 response = PeticionHttp.GetRequest<dynamic>(url, credentials);
                 // The dynamic response is serialized and parsed again so totalResults can be read
                 // as a JObject whatever type GetRequest produced.
-                string myJsonDynamicToString = JsonConvert.SerializeObject(response);
+                string responseJson = JsonConvert.SerializeObject(response);
                 try
                 {
-                    dynamic myDynamicString = JObject.Parse(myJsonDynamicToString);
+                    dynamic parsedResponse = JObject.Parse(responseJson);
                     // A missing totalResults reads as null, so the next field is tried.
-                    if ((int?)myDynamicString.totalResults > 0)
+                    if ((int?)parsedResponse.totalResults > 0)
                     {
                         myDynamicActivity = response;
                        
