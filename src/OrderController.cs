@@ -135,7 +135,7 @@ namespace Main.Controllers
                         break;
                     }
                 }
-                catch (JsonReaderException e)
+                catch (JsonReaderException)
                 {
                     continue;
                 }
