@@ -188,10 +188,10 @@ namespace Main.Controllers
 
             // An empty or null id leaves the path ending at inventories/ with no item.
             string url = "https://api.etadirect.com/rest/ofscCore/v1/inventories/" + EscapeUrlValue(id);
-            Credentials _credentials = new Credentials();
-            _credentials.username = "OFSC_INVENTORY_CLIENT_ID";
-            _credentials.password = "OFSC_INVENTORY_CLIENT_SECRET";
-            dynamic response = PeticionHttp.UpdateModem<dynamic>(url, objModem, _credentials);
+            Credentials credentials = new Credentials();
+            credentials.username = "OFSC_INVENTORY_CLIENT_ID";
+            credentials.password = "OFSC_INVENTORY_CLIENT_SECRET";
+            dynamic response = PeticionHttp.UpdateModem<dynamic>(url, objModem, credentials);
             return Ok(response);
         }
 
