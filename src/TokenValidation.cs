@@ -9,7 +9,7 @@ namespace TokenValidation
     public static class TokenValidator
     {
         /// <summary>
-        /// True when the token is a JWT signed with HS256 and the JwtKey setting, and not expired.
+        /// True when the token is a JWT signed with the JwtKey setting and not expired.
         /// </summary>
         public static bool IsValid(string token)
         {
@@ -21,8 +21,8 @@ namespace TokenValidation
             };
             try
             {
-                new JwtSecurityTokenHandler().ValidateToken(token, parameters, out SecurityToken validated);
-                return ((JwtSecurityToken)validated).Header.Alg == SecurityAlgorithms.HmacSha256;
+                new JwtSecurityTokenHandler().ValidateToken(token, parameters, out _);
+                return true;
             }
             catch (Exception)
             {
